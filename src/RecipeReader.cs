@@ -19,7 +19,7 @@ namespace soldavex.ValheimMods
 				FileInfo info = new FileInfo(assembly.Location);
 				string dir = info.DirectoryName;
 				// Reads RSTLrecipes.json from the add-on's own folder.
-				string text = System.IO.File.ReadAllText(dir + "\\RSTLrecipes.json");
+				string text = System.IO.File.ReadAllText(Path.Combine(dir, "RSTLrecipes.json"));
 				recipesRead = JsonConvert.DeserializeObject<Recipes>(text);
 			}
 			catch (Exception)

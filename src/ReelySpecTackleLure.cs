@@ -365,6 +365,21 @@ namespace soldavex.ValheimMods
             }
         }
 
+        [HarmonyPatch(typeof(EffectArea), nameof(EffectArea.IsPointInsideArea))]
+        private static class EffectArea_IsPointInsideArea_Patch
+        {
+            private static bool Prefix(EffectArea.Type type, ref EffectArea __result)
+            {
+                // A fish spawner under test finds no player base in the way.
+                if (testingFishSpawnLocation && type == EffectArea.Type.PlayerBase)
+                {
+                    __result = null;
+                    return false;
+                }
+                return true;
+            }
+        }
+
         [HarmonyPatch(typeof(PlayerProfile), nameof(PlayerProfile.LoadPlayerData))]
         private class PlayerProfile_LoadPlayerData_Patch
         {

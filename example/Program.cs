@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using System.Linq;
 using soldavex.ValheimMods;
 using UnityEngine;
 
@@ -31,10 +30,8 @@ namespace Example
 
 		private static bool Run(string[] words)
 		{
-			float number = 0f;
-			int quality = 0;
-			bool numbers = words.Skip(1).All(x => float.TryParse(x, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
-				&& (words.Length < 3 || int.TryParse(words[2], out quality));
+			float number;
+			int quality;
 			switch (words[0] + "/" + words.Length)
 			{
 				case "recipes/1":
@@ -45,14 +42,14 @@ namespace Example
 					Console.WriteLine($"Recipe_Fish1: made at {Host.Recipe("Recipe_Fish1").m_craftingStation?.name ?? "no station"}");
 					return true;
 				case "skill/3":
-					if (!numbers) return false;
-					Console.WriteLine($"fishing skill factor: {Host.SkillFactor(Skills.SkillType.Fishing, float.Parse(words[1], CultureInfo.InvariantCulture), Host.Item(ReelySpecTackleLure.rodPrefabName, quality)):F2}");
+					if (!float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out number) || !int.TryParse(words[2], out quality)) return false;
+					Console.WriteLine($"fishing skill factor: {Host.SkillFactor(Skills.SkillType.Fishing, number, Host.Item(ReelySpecTackleLure.rodPrefabName, quality)):F2}");
 					return true;
 				case "cast/1":
 					Console.WriteLine($"float scale: {Host.Cast("FishingBaitOcean").transform.localScale.x:F2}");
 					return true;
 				case "wait/2":
-					if (!numbers) return false;
+					if (!float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out number)) return false;
 					foreach (Character c in Host.Wait(number))
 					{
 						Console.WriteLine($"{c.name} came up: level {c.m_level}, depth {ZoneSystem.instance.m_waterLevel - c.transform.position.y:F1}");
@@ -65,7 +62,7 @@ namespace Example
 					Console.WriteLine(Host.SpawnInBase("Fish1") ? "fish spawn in the base: allowed" : "fish spawn in the base: refused");
 					return true;
 				case "pickup/2":
-					if (!numbers || !int.TryParse(words[1], out quality)) return false;
+					if (!int.TryParse(words[1], out quality)) return false;
 					Host.Player.m_inventory.AddItem(Host.Item(ReelySpecTackleLure.rodPrefabName, quality));
 					Console.WriteLine($"picked up a fishing rod of quality {quality}");
 					return true;

@@ -39,10 +39,7 @@ namespace BepInEx.Configuration
 		{
 			ConfigEntry<T> entry = new ConfigEntry<T>(new ConfigDefinition(section, key), defaultValue, configDescription);
 			m_entries.Add(entry);
-			if (m_fileValues.TryGetValue(entry.Definition.ToString(), out string text))
-			{
-				entry.SetSerializedValue(text);
-			}
+			ReadInto(entry);
 			Save();
 			return entry;
 		}
@@ -53,12 +50,17 @@ namespace BepInEx.Configuration
 		public void Reload()
 		{
 			m_fileValues = Read();
-			foreach (ConfigEntryBase entry in m_entries)
+			m_entries.ForEach(ReadInto);
+		}
+
+		/// <summary>
+		/// The entry takes the file's value, where the file has one.
+		/// </summary>
+		private void ReadInto(ConfigEntryBase entry)
+		{
+			if (m_fileValues.TryGetValue(entry.Definition.ToString(), out string text))
 			{
-				if (m_fileValues.TryGetValue(entry.Definition.ToString(), out string text))
-				{
-					entry.SetSerializedValue(text);
-				}
+				entry.SetSerializedValue(text);
 			}
 		}
 

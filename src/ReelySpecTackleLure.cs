@@ -128,9 +128,8 @@ namespace soldavex.ValheimMods
                 if (rawFishStation == null) rawFishStation = fishRecipe.m_craftingStation;
                 // A null crafting station lets the recipe appear in the non-station crafting menu.
                 fishRecipe.m_craftingStation = noCauldronRawFish.Value ? null : rawFishStation;
-                // Player.m_localPlayer is used without a check, so this must run only after the
-                // local player exists; changing the setting at the main menu would fail here.
-                Player.m_localPlayer.UpdateKnownRecipesList();
+                // At the main menu there is no local player yet, so no recipe list to update.
+                Player.m_localPlayer?.UpdateKnownRecipesList();
             }
         }
 
@@ -156,16 +155,14 @@ namespace soldavex.ValheimMods
 				int groupSize = Player.GetPlayersInRangeXZ(Player.m_localPlayer.transform.position, 100.0f);
 				Log.Debug($"Players within range: {groupSize}");
 
-                if (canSpawn && serpentPrefab != null && enableSerpentSpawn.Value)
-                {
+                if (canSpawn && serpentPrefab != null && enableSerpentSpawn.Value
                     // The modulus grows with the number of nearby players, so each extra player
                     // lowers the per-cast chance and the group as a whole sees roughly the same
                     // rate: alone at night it is 1 in 15, with three players 1 in 45. A zero count
                     // would make Next(0) always return 0 and spawn on every eligible cast.
-                    if (rand.Next(EnvMan.IsNight() ? serpentSpawnChanceNight * groupSize : serpentSpawnChanceDay * groupSize) == 0)
-                    {
-                        _modinstance.StartCoroutine(_modinstance.Co_DeepSeaSpawn(position, serpentPrefab, 3.0f));
-                    }
+                    && rand.Next(EnvMan.IsNight() ? serpentSpawnChanceNight * groupSize : serpentSpawnChanceDay * groupSize) == 0)
+                {
+                    _modinstance.StartCoroutine(_modinstance.Co_DeepSeaSpawn(position, serpentPrefab, 3.0f));
                 }
                 else if (canSpawn && leviathanPrefab != null && enableLeviathanSpawn.Value)
                 {

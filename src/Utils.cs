@@ -304,11 +304,9 @@ namespace soldavex.ValheimMods
 		{
 			List<string> retList = new List<string>();
 
-			// Empty fields are dropped before trimming, so a whitespace-only field survives as an
-			// empty string.
 			string[] vs = delimitedString.Split(new char[] { delimiter }, StringSplitOptions.RemoveEmptyEntries);
 			foreach (var s in vs)
-				retList.Add(s.Trim());
+				if (s.Trim().Length > 0) retList.Add(s.Trim());
 			return retList;
 		}
 
@@ -550,9 +548,8 @@ namespace soldavex.ValheimMods
 						| System.Reflection.BindingFlags.Instance);
 					foreach (System.Reflection.FieldInfo field in fields)
 					{
-						field.SetValue(boxedComponent, field.GetValue(original));
+						field.SetValue(copy, field.GetValue(original));
 					}
-					copy = boxedComponent;
 					return true;
 				}
 			}

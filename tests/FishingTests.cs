@@ -53,19 +53,27 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J08_SerpentsComeUpUnderTheFloatOnlyInDeepOceanAndNotWithin10sOfACast()
+		public void J08_SerpentsOrElseLeviathansComeUpUnderTheFloatOnlyInDeepOceanAndNotWithin10sOfACast()
 		{
 			Character serpent = null;
 			for (int i = 0; i < 500 && serpent == null; i++)
 			{
 				Host.Cast("FishingBaitOcean");
 				Assert.Empty(Host.Wait(2.9f));
-				serpent = Host.Wait(5.2f).SingleOrDefault();
+				serpent = Host.Wait(5.2f).SingleOrDefault(x => x.name == "Serpent(Clone)");
 				Host.Wait(2f);
 			}
 			Assert.Equal("Serpent(Clone)", serpent.name);
 			Assert.Equal(Host.FloatPosition.y - 3f, serpent.transform.position.y);
 			Assert.Equal(serpent.m_level == 1 ? 1f : serpent.m_level == 2 ? 1.25f : 1.5f, serpent.transform.localScale.x);
+
+			// A cast that brings up no serpent may bring up a leviathan.
+			Character leviathan = null;
+			for (int i = 0; i < 3000 && leviathan == null; i++)
+			{
+				leviathan = Casts(1, 10.1f).SingleOrDefault(x => x.name == "Leviathan(Clone)");
+			}
+			Assert.Equal(Host.FloatPosition.y - 10f, leviathan?.transform.position.y);
 
 			// A second cast within 10 s gets no roll.
 			Assert.Empty(Enumerable.Range(0, 200).SelectMany(i =>

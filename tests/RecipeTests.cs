@@ -115,6 +115,19 @@ namespace Tests
 			Assert.Contains("Recipe_Fish1", Host.Player.m_knownRecipes);
 			ReelySpecTackleLure.noCauldronRawFish.ConfigEntry.Value = false;
 			Assert.Equal("piece_cauldron", Host.Recipe("Recipe_Fish1").m_craftingStation.name);
+
+			// At the main menu, before the local player exists.
+			Player.m_localPlayer = null;
+			try
+			{
+				ReelySpecTackleLure.noCauldronRawFish.ConfigEntry.Value = true;
+			}
+			finally
+			{
+				Player.m_localPlayer = Host.Player;
+			}
+			Assert.Null(Host.Recipe("Recipe_Fish1").m_craftingStation);
+			ReelySpecTackleLure.noCauldronRawFish.ConfigEntry.Value = false;
 		}
 	}
 }

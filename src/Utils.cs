@@ -306,7 +306,7 @@ namespace soldavex.ValheimMods
 
 			string[] vs = delimitedString.Split(new char[] { delimiter }, StringSplitOptions.RemoveEmptyEntries);
 			foreach (var s in vs)
-				if (s.Trim().Length > 0) retList.Add(s.Trim());
+				if (!string.IsNullOrWhiteSpace(s)) retList.Add(s.Trim());
 			return retList;
 		}
 
@@ -530,28 +530,14 @@ namespace soldavex.ValheimMods
 			}
 			else
 			{
-				Component boxedComponent = (Component)Activator.CreateInstance(type);
-				if (boxedComponent == null)
+				System.Reflection.FieldInfo[] fields = type.GetFields(System.Reflection.BindingFlags.Public
+					| System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static
+					| System.Reflection.BindingFlags.Instance);
+				foreach (System.Reflection.FieldInfo field in fields)
 				{
-					log.Debug("Destination component is null");
-					return false;
+					field.SetValue(copy, field.GetValue(original));
 				}
-				else if (boxedComponent == null)
-				{
-					log.Debug("Boxed component is null");
-					return false;
-				}
-				else
-				{
-					System.Reflection.FieldInfo[] fields = type.GetFields(System.Reflection.BindingFlags.Public
-						| System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static
-						| System.Reflection.BindingFlags.Instance);
-					foreach (System.Reflection.FieldInfo field in fields)
-					{
-						field.SetValue(copy, field.GetValue(original));
-					}
-					return true;
-				}
+				return true;
 			}
 		}
 

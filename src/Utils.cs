@@ -42,12 +42,12 @@ namespace soldavex.ValheimMods
 		{
 			// Compares squared distances so no square root is taken per character; radius 5 gives
 			// a threshold of 25.
-			float num = radius * radius;
+			float radiusSqr = radius * radius;
 			foreach (Character character in Character.s_characters)
 			{
 				// Height is ignored, so a character far above or below the point still counts; the
 				// boundary itself is excluded.
-				if (DistanceSqrXZ(character.transform.position, point) < num)
+				if (DistanceSqrXZ(character.transform.position, point) < radiusSqr)
 				{
 					// Appends to the caller's list without clearing it, so repeated calls
 					// accumulate matches.
@@ -58,17 +58,17 @@ namespace soldavex.ValheimMods
 
 		public static float DistanceSqr(Vector3 v0, Vector3 v1)
 		{
-			float num = v1.x - v0.x;
-			float num2 = v1.y - v0.y;
-			float num3 = v1.z - v0.z;
-			return num * num + num2 * num2 + num3 * num3;
+			float dx = v1.x - v0.x;
+			float dy = v1.y - v0.y;
+			float dz = v1.z - v0.z;
+			return dx * dx + dy * dy + dz * dz;
 		}
 
 		public static float DistanceSqrXZ(Vector3 v0, Vector3 v1)
 		{
-			float num = v1.x - v0.x;
-			float num2 = v1.z - v0.z;
-			return num * num + num2 * num2;
+			float dx = v1.x - v0.x;
+			float dz = v1.z - v0.z;
+			return dx * dx + dz * dz;
 		}
 
 		/// <summary>
@@ -79,9 +79,9 @@ namespace soldavex.ValheimMods
 		/// <returns></returns>
 		public static float DistanceXZ(Vector3 v0, Vector3 v1)
 		{
-			float num = v1.x - v0.x;
-			float num2 = v1.z - v0.z;
-			return Mathf.Sqrt(num * num + num2 * num2);
+			float dx = v1.x - v0.x;
+			float dz = v1.z - v0.z;
+			return Mathf.Sqrt(dx * dx + dz * dz);
 		}
 
 		/// <summary>
@@ -313,17 +313,17 @@ namespace soldavex.ValheimMods
 		public static float GetSolidHeight(Vector3 p)
 		{
 			int layerMask = ZoneSystem.instance.m_solidRayMask;
-			float num = 0f;
+			float height = 0f;
 			// Starts the ray 1000 above the point and casts 2000 down, so surfaces up to 1000
 			// above or below p can be hit.
 			p.y += 1000f;
 			// A hit on a collider with a rigidbody, such as a moving object, is rejected and
 			// height 0 is returned.
-			if (Physics.Raycast(p, Vector3.down, out RaycastHit hitInfo, 2000f, layerMask) && !(bool)hitInfo.collider.attachedRigidbody)
+			if (Physics.Raycast(p, Vector3.down, out RaycastHit hitInfo, 2000f, layerMask) && !hitInfo.collider.attachedRigidbody)
 			{
-				num = hitInfo.point.y;
+				height = hitInfo.point.y;
 			}
-			return num;
+			return height;
 		}
 
 		public static Transform FindChild(Transform aParent, string aName)
@@ -553,11 +553,9 @@ namespace soldavex.ValheimMods
 			System.Type type = original.GetType();
 			System.Type typeTarget = target.GetType();
 
-			object boxedComponent = null;
 			if (type == null)
 			{
 				log.Warning("Copy Object: Source object is null");
-				boxedComponent = Activator.CreateInstance(type);
 				return false;
 			}
 			else if (typeTarget == null)

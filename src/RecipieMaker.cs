@@ -54,28 +54,28 @@ namespace soldavex.ValheimMods
 		public static bool ConfigFishingRecipe(ref Recipe recipe, ICustomRecipe customRecipe, RecipeDo rdo)
 		{
 			//error checking and other janky stuff
-			GameObject wob = ZNetScene.instance.GetPrefab(rdo.CraftingStation);
-			if (wob == null)
+			GameObject stationPrefab = ZNetScene.instance.GetPrefab(rdo.CraftingStation);
+			if (stationPrefab == null)
 			{
 				mLog.Error("Crafting station " + rdo.CraftingStation + " prefab is missing");
 				return false;
 			}
 
-			CraftingStation ws;
-			if (!wob.TryGetComponent<CraftingStation>(out ws))
+			CraftingStation station;
+			if (!stationPrefab.TryGetComponent<CraftingStation>(out station))
 			{
 				mLog.Error("Crafting station component " + rdo.CraftingStation + " is missing");
 				return false;
 			}
 
-			var fishingRod = ObjectDB.instance.GetItemPrefab(customRecipe.Prefab);
-			if (fishingRod == null)
+			var itemPrefab = ObjectDB.instance.GetItemPrefab(customRecipe.Prefab);
+			if (itemPrefab == null)
 			{
 				mLog.Error("Item " + customRecipe.Prefab + " prefab is missing");
 				return false;
 			}
-			ItemDrop fishingRodId;
-			if (!fishingRod.TryGetComponent<ItemDrop>(out fishingRodId))
+			ItemDrop itemDrop;
+			if (!itemPrefab.TryGetComponent<ItemDrop>(out itemDrop))
 			{
 				mLog.Error("ItemDrop " + customRecipe.Prefab + " component is missing");
 				return false;
@@ -88,43 +88,43 @@ namespace soldavex.ValheimMods
 			for (int c = 0; c < requirements.Count; c++)
 			{
 				mLog.Debug("Getting requirement " + requirements[c].Item);
-				var rObject = ObjectDB.instance.GetItemPrefab(requirements[c].Item);
-				if (rObject == null)
+				var requirementPrefab = ObjectDB.instance.GetItemPrefab(requirements[c].Item);
+				if (requirementPrefab == null)
 				{
 					mLog.Error($"Requirement {requirements[c].Item} prefab is missing");
 					return false;
 				}
-				ItemDrop rObjectId;
-				if (!rObject.TryGetComponent<ItemDrop>(out rObjectId))
+				ItemDrop requirementItemDrop;
+				if (!requirementPrefab.TryGetComponent<ItemDrop>(out requirementItemDrop))
 				{
 					mLog.Error($"ItemDrop {requirements[c].Item} component is missing");
 					return false;
 				}
-				mLog.Debug($"Requirement item {c} {rObjectId.m_itemData.m_shared.m_name}");
+				mLog.Debug($"Requirement item {c} {requirementItemDrop.m_itemData.m_shared.m_name}");
 				reqs[c] = new Piece.Requirement();
 				reqs[c].m_amount = requirements[c].Amount;
 				reqs[c].m_recover = customRecipe.RecoverPieces;
 				reqs[c].m_amountPerLevel = requirements[c].AmountPerLevel;
-				reqs[c].m_resItem = rObjectId;
+				reqs[c].m_resItem = requirementItemDrop;
 				mLog.Debug($"Amount {reqs[c].m_amount}");
 				mLog.Debug($"Amount per level {reqs[c].m_amountPerLevel}");
 				mLog.Debug($"Recover {reqs[c].m_recover}");
 			}
 			// Changes the shared item data of the prefab, so it affects every instance of that
 			// item, not only crafted ones.
-			fishingRodId.m_itemData.m_shared.m_canBeReparied = customRecipe.CanBeRepaired;
-			fishingRodId.m_itemData.m_shared.m_maxQuality = customRecipe.MaxQuality;
-			fishingRodId.m_itemData.m_shared.m_maxDurability = customRecipe.MaxDurability;
-			fishingRodId.m_itemData.m_shared.m_useDurability = customRecipe.UseDurability;
+			itemDrop.m_itemData.m_shared.m_canBeReparied = customRecipe.CanBeRepaired;
+			itemDrop.m_itemData.m_shared.m_maxQuality = customRecipe.MaxQuality;
+			itemDrop.m_itemData.m_shared.m_maxDurability = customRecipe.MaxDurability;
+			itemDrop.m_itemData.m_shared.m_useDurability = customRecipe.UseDurability;
 
-			recipe.m_craftingStation = ws;
+			recipe.m_craftingStation = station;
 			// Only repairable items get a repair station, and it is the same station that crafts
 			// them.
-			recipe.m_repairStation = customRecipe.CanBeRepaired ? ws : null;
+			recipe.m_repairStation = customRecipe.CanBeRepaired ? station : null;
 			recipe.m_amount = rdo.Amount;
 			recipe.m_enabled = rdo.Enabled;
 			recipe.m_minStationLevel = rdo.MinStationLevel;
-			recipe.m_item = fishingRodId;
+			recipe.m_item = itemDrop;
 			recipe.m_resources = reqs;
 			recipe.name = customRecipe.RecipeName;
 			return true;

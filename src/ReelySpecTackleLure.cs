@@ -60,13 +60,13 @@ namespace soldavex.ValheimMods
 
 		private void ConfigureMod()
 		{
-			Log = Logging.GetLogger(3, Mod);
+			Log = Logging.GetLogger(Logging.INFO, Mod);
 			ServerConfiguration.Instance.Setup(Config, this);
 
             // Created with ChangeLog so that changing LogLevel at runtime takes effect without a
             // restart.
             debugLevel = new DelegatedConfigEntry<int>(ChangeLog, false);
-            debugLevel.ConfigEntry = Config.Bind("Utility", "LogLevel", 3, new ConfigDescription("Controls the level of information contained in the log", new AcceptableValueRange<int>(1, 5)));
+            debugLevel.ConfigEntry = Config.Bind("Utility", "LogLevel", Logging.INFO, new ConfigDescription("Controls the level of information contained in the log", new AcceptableValueRange<int>(Logging.ERROR, Logging.TRACE)));
 			Log.LogLevel = debugLevel.Value;
 
             useRodBonus = new DelegatedConfigEntry<bool>(true);
@@ -263,7 +263,7 @@ namespace soldavex.ValheimMods
                 float bonus = (item.m_quality - 1) * 5.0f;
                 __result = Mathf.Clamp01((skillLevel + bonus) / 100f);
 
-                if (Log.LogLevel >= 5) Log.Trace($"Fishing Skill with Rod Bonus {__result}");
+                if (Log.LogLevel >= Logging.TRACE) Log.Trace($"Fishing Skill with Rod Bonus {__result}");
                 return false;
             }
         }

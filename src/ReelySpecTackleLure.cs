@@ -202,9 +202,9 @@ namespace soldavex.ValheimMods
             if (bedDepth > 12.0f)
             {
                 Vector3 submerged = position + new Vector3(0.0f, -depth, 0.0f);
-                GameObject serpent = GameObject.Instantiate(prefab, submerged, Quaternion.identity);
+                GameObject creature = GameObject.Instantiate(prefab, submerged, Quaternion.identity);
                 
-                if (serpent.TryGetComponent(out Character c))
+                if (creature.TryGetComponent(out Character c))
                 {
                     // Upgrade odds are 1 in 5 at night and 1 in 10 by day; a second roll at the
                     // same odds picks level 3 over level 2, so level 3 is 1 in 25 at night and 1

@@ -28,7 +28,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J06_AnUpgradedRodInHandAddsToTheFishingSkill()
+		public void AnUpgradedRodInHandAddsToTheFishingSkill()
 		{
 			ItemDrop.ItemData rod = Host.Item(ReelySpecTackleLure.rodPrefabName, 4);
 			Assert.Equal(0.65f, Host.SkillFactor(Skills.SkillType.Fishing, 50f, rod), 3);
@@ -41,7 +41,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J07_FloatSizeScalesTheFloat()
+		public void FloatSizeScalesTheFloat()
 		{
 			float[] scales = new[] { 1, 2, 3 }.Select(size =>
 			{
@@ -53,7 +53,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J08_SerpentsOrElseLeviathansComeUpUnderTheFloatOnlyInDeepOceanAndNotWithin10sOfACast()
+		public void SerpentsOrElseLeviathansComeUpUnderTheFloatOnlyInDeepOceanAndNotWithin10sOfACast()
 		{
 			Character serpent = null;
 			for (int i = 0; i < 500 && serpent == null; i++)
@@ -92,7 +92,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J09_PlainBaitHooksAFishThatWantsAnotherAtTheSetChance()
+		public void PlainBaitHooksAFishThatWantsAnotherAtTheSetChance()
 		{
 			Assert.False(Host.Offer("FishingBait"));
 			ReelySpecTackleLure.genericBaitChance.ConfigEntry.Value = 100;
@@ -103,7 +103,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J10_FishSpawnersMaySpawnInsideABase()
+		public void FishSpawnersMaySpawnInsideABase()
 		{
 			Assert.False(Host.SpawnInBase("Fish1"));
 			ReelySpecTackleLure.noBaseRestriction.ConfigEntry.Value = true;
@@ -113,7 +113,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J15_ARodPickedUpLogsItsQualityAtDebug()
+		public void ARodPickedUpLogsItsQualityAtDebug()
 		{
 			ReelySpecTackleLure.debugLevel.ConfigEntry.Value = 4;
 			string logged = Game.Output(() =>

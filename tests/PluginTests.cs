@@ -21,7 +21,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J01_LoadWritesEverySettingAndAppliesEveryPatch()
+		public void LoadWritesEverySettingAndAppliesEveryPatch()
 		{
 			Assert.Contains("ReelySpecTackleLure: Awake", Game.StartLog);
 			string[] lines = File.ReadAllLines(Game.ConfigFile);
@@ -34,7 +34,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J02_DestroyingThePluginLeavesTheGamesOwnSkillFactor()
+		public void DestroyingThePluginLeavesTheGamesOwnSkillFactor()
 		{
 			Game.Output(() => Object.Destroy(Host.Plugin));
 			Assert.DoesNotContain(Harmony.GetAllPatchedMethods(), m => Harmony.GetPatchInfo(m).Owners.Contains(harmonyId));
@@ -45,7 +45,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J12_J13_LogLevelEditedInTheFileFiltersAtOnceAndIsClamped()
+		public void LogLevelEditedInTheFileFiltersAtOnceAndIsClamped()
 		{
 			Assert.DoesNotContain("Fishing Skill with Rod Bonus", Game.Output(() => Host.SkillFactor(Skills.SkillType.Fishing, 50f, rod)));
 			Game.EditConfig("LogLevel", "9", () => ReelySpecTackleLure.Log.LogLevel == 5);
@@ -54,7 +54,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J14_AConnectedClientPlaysByTheServersValues()
+		public void AConnectedClientPlaysByTheServersValues()
 		{
 			Host.Connect();
 			ReelySpecTackleLure.useRodBonus.ConfigEntry.Value = false;

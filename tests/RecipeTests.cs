@@ -48,7 +48,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J03_SetupObjectDBMakesTheRodCraftable()
+		public void SetupObjectDBMakesTheRodCraftable()
 		{
 			ItemDrop.ItemData.SharedData rod = Host.ItemShared("FishingRod");
 			rod.m_canBeReparied = rod.m_useDurability = false;
@@ -59,7 +59,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J04_TackleRecipesAreAddedOnceForTheLocalPlayer()
+		public void TackleRecipesAreAddedOnceForTheLocalPlayer()
 		{
 			LoadWith(null, Host.Player);
 			Assert.Equal(new[] { "piece_workbench 2 1 piece_workbench", "LinenThread 0 10 True", "FineWood 10 5 True" }, Describe(Host.Recipe("Recipe_FishingRod")));
@@ -79,7 +79,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J05_TheRecipeFileRulesAndItsFaultsAreLogged()
+		public void TheRecipeFileRulesAndItsFaultsAreLogged()
 		{
 			string shipped = File.ReadAllText(recipeFile);
 			Recipes builtIn = null;
@@ -107,7 +107,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J11_SkinFishInFieldTakesTheCauldronOffRecipeFish1()
+		public void SkinFishInFieldTakesTheCauldronOffRecipeFish1()
 		{
 			Assert.Equal("piece_cauldron", Host.Recipe("Recipe_Fish1").m_craftingStation.name);
 			ReelySpecTackleLure.noCauldronRawFish.ConfigEntry.Value = true;
